@@ -1042,7 +1042,7 @@ namespace ZalmeRa
         {
             get
             {
-                return File.Exists(Path.GetPathRoot(Environment.SystemDirectory) + @"Windows\syswow64\notepad.exe");
+                return (Environment.SystemDirectory != string.Empty) && File.Exists(Path.GetPathRoot(Environment.SystemDirectory) + @"Windows\syswow64\notepad.exe");
             }
         }
 
