@@ -145,10 +145,12 @@ namespace ZalmeRa
                         if (arg.ToLower() == "/inklevels")
                         {
                             sendInkLevels = true;
+                            continue;
                         }
                         if (arg.ToLower() == "/pcount")
                         {
                             sendPCount = true;
+                            continue;
                         }
                         if (arg.ToLower() == "/useccc")
                         {
