@@ -37,8 +37,8 @@ namespace ZalmeRa.Tests
         public void ProtocolFormSendsThisPcAndTheNextUrl()
         {
             Machine pc = Pc();
-            string url = pc.Start("en_US.UTF-8", "ZalmeRa:nextURL=http%3A%2F%2Fwww.example.com%2F%25localeID%25%2F%25PROD_NUM%25&context=Support&sn=true&wsd=true&bogus=1");
-            Assert.Equal(Site + "?Brand=&Model=2X7T8EA&SysId=8549&SerialNumber=5CD1234ABC&wsd=20240115&Country=US&Lang=en&ContextInfo=Support&Source=HPSA&GBU=BNB&PL=6U&NextURL=http%3a%2f%2fwww.example.com%2fen-US%2f2X7T8EA", url);
+            string url = pc.Start("en_US.UTF-8", "ZalmeRa:nextURL=http%3A%2F%2Fwww.example.com%2F%25localeID%25%2F%25PROD_NUM%25%3Fa%3D1%26b%3D2&context=Support&sn=true&wsd=true&bogus=1&nosign&");
+            Assert.Equal(Site + "?Brand=&Model=2X7T8EA&SysId=8549&SerialNumber=5CD1234ABC&wsd=20240115&Country=US&Lang=en&ContextInfo=Support&Source=HPSA&GBU=BNB&PL=6U&NextURL=http%3a%2f%2fwww.example.com%2fen-US%2f2X7T8EA%3fa%3d1%26b%3d2", url);
             Assert.Contains("There is a problem with the input parameters submitted!!", pc.Read("ZalmeRa.log"));
         }
 

@@ -52,7 +52,7 @@ namespace ZalmeRa
                 {
                     builder.Append(arg + " ");
                 }
-                inputParameters = HttpUtility.UrlDecode(builder.ToString().Trim());
+                inputParameters = builder.ToString().Trim();
                 if (DebugLog.IsDebug)
                     DebugLog.LogDebugMessage("ZalmeRa input - inputParameters = " + inputParameters);
 
@@ -72,7 +72,7 @@ namespace ZalmeRa
                     {
                         string[] keyValue = pair.Split(keyValueSeparator, 2);
                         key = keyValue[0];
-                        value = keyValue[1];
+                        value = (keyValue.Length > 1) ? HttpUtility.UrlDecode(keyValue[1]) : string.Empty;
                         switch (key.ToLower())
                         {
                             case "nexturl":
