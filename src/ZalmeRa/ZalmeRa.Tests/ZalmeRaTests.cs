@@ -136,7 +136,7 @@ namespace ZalmeRa.Tests
             pc.Set(@"HKLM\Software\Wow6432Node\Hewlett-Packard\HPActiveSupport\HPSF", "Country", "CH");
             Assert.Contains("&Country=CH&Lang=de&", pc.Start("fr_FR.UTF-8", "/useccc", "http://www.example.com", "Support"));
             Directory.Delete(Path.Combine(pc.Root, "reg", "LocalMachine", "software", "hewlett-packard", "hpactivesupport", "hphc"), true);
-            Assert.Contains("&Country=US&Lang=en&", pc.Start("fr_FR.UTF-8", "http://www.example.com", "Support"));
+            Assert.Contains("&Country=FR&Lang=fr&", pc.Start("fr_FR.UTF-8", "http://www.example.com", "Support"));
         }
 
         [Fact]

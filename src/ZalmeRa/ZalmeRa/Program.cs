@@ -894,7 +894,8 @@ namespace ZalmeRa
         {
             try
             {
-                string str = (string)Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"Hewlett-Packard\HPActiveSupport\HPHC").GetValue("test_lang", "");
+                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"Hewlett-Packard\HPActiveSupport\HPHC");
+                string str = (key == null) ? string.Empty : (string)key.GetValue("test_lang", "");
                 if ((str == "") || (str == "False"))
                 {
                     LangCountry country = new LangCountry();
