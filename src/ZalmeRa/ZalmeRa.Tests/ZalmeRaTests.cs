@@ -131,10 +131,10 @@ namespace ZalmeRa.Tests
         {
             Machine pc = Pc();
             Assert.Contains("&Country=FR&Lang=fr&", pc.Start("fr_FR.UTF-8", "http://www.example.com", "Support"));
+            pc.Set(Support + @"\HPSF", "Country", "CH");
+            Assert.Contains("&Country=CH&Lang=fr&", pc.Start("fr_FR.UTF-8", "/useccc", "http://www.example.com", "Support"));
             pc.Set(Support + @"\HPHC", "test_lang", "de-AT");
             Assert.Contains("&Country=AT&Lang=de&", pc.Start("fr_FR.UTF-8", "http://www.example.com", "Support"));
-            pc.Set(@"HKLM\Software\Wow6432Node\Hewlett-Packard\HPActiveSupport\HPSF", "Country", "CH");
-            Assert.Contains("&Country=CH&Lang=de&", pc.Start("fr_FR.UTF-8", "/useccc", "http://www.example.com", "Support"));
             Directory.Delete(Path.Combine(pc.Root, "reg", "LocalMachine", "software", "hewlett-packard", "hpactivesupport", "hphc"), true);
             Assert.Contains("&Country=FR&Lang=fr&", pc.Start("fr_FR.UTF-8", "http://www.example.com", "Support"));
         }
@@ -143,9 +143,8 @@ namespace ZalmeRa.Tests
         public void TestModeSettingsReplaceTheSiteSysIdAndLocale()
         {
             Machine pc = Pc();
-            pc.Set(Support, "Version", "8.0.0", "ProductLine", "HP EliteBook 6U", "SysID", "8549", "TestRedirectorURL", "https://itg.support.example/redirect.asp");
+            pc.Set(Support, "Version", "8.0.0", "ProductLine", "HP EliteBook 6U", "SysID", "8549", "TestRedirectorURL", "https://itg.support.example/redirect.asp", "Simulatelocale", "'fr-CA'");
             pc.Set(@"HKLM\Software\Hewlett-Packard\HPSATest", "debug", "true", "SimulateSysID", "1234");
-            pc.Set(@"HKLM\Software\Wow6432Node\Hewlett-Packard\HPActiveSupport", "Simulatelocale", "'fr-CA'");
             string url = pc.Start("en_US.UTF-8", "http://www.example.com", "Support");
             Assert.StartsWith("https://itg.support.example/redirect.asp?Brand=&Model=2X7T8EA&SysId=1234&Country=CA&Lang=fr&", url);
             pc.Set(Support, "Version", "8.0.0", "TestRedirectorURL", "https://itg.example.com/redirect.asp");

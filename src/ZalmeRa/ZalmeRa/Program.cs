@@ -187,7 +187,7 @@ namespace ZalmeRa
                         }
                         if (arg.ToLower().StartsWith("http") || arg.ToLower().StartsWith("nexturl"))
                         {
-                            nextURL = arg;
+                            nextURL = arg.ToLower().StartsWith("nexturl") ? arg.Substring(7).TrimStart('=', ':') : arg;
                             continue;
                         }
                         if (contextTag == string.Empty)
@@ -354,7 +354,7 @@ namespace ZalmeRa
             if (DebugLog.IsDebug)
             {
                 string testLocale = getTestLocale();
-                if (!(testLocale == "False"))
+                if ((testLocale != "") && !(testLocale == "False"))
                 {
                     locale = testLocale;
                     if (DebugLog.IsDebug)
@@ -930,10 +930,9 @@ namespace ZalmeRa
             for (int i = 0; i < 6; i++)
             {
                 int index = inValue.IndexOf(strArray[i]);
-                if (index > 0)
+                if (index >= 0)
                 {
                     inValue = inValue.Substring(0, index);
-                    break;
                 }
             }
             return inValue;
@@ -1054,7 +1053,7 @@ namespace ZalmeRa
             try
             {
                 string str = "";
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Hewlett-Packard\HPActiveSupport\HPHC");
+                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"Hewlett-Packard\HPActiveSupport\HPHC");
                 str = key.GetValue("test_lang").ToString();
                 key.Close();
                 return str;
@@ -1069,7 +1068,7 @@ namespace ZalmeRa
             try
             {
                 string str = "False";
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Hewlett-Packard\HPActiveSupport");
+                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"Hewlett-Packard\HPActiveSupport");
                 str = key.GetValue("Simulatelocale").ToString();
                 str = str.Replace("'", string.Empty);
                 if (str.Length != 5)
@@ -1089,7 +1088,7 @@ namespace ZalmeRa
             string str = "";
             try
             {
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Hewlett-Packard\HPActiveSupport\HPSF");
+                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"Hewlett-Packard\HPActiveSupport\HPSF");
                 str = key.GetValue("Country").ToString();
                 if (str.Length != 2)
                 {
