@@ -926,10 +926,10 @@ namespace ZalmeRa
 
         public static string editedProdNum(string inValue)
         {
-            string[] strArray = new string[] { "?", "=", "&", "+", " ", "#" };
-            for (int i = 0; i < 6; i++)
+            string[] specialCharacters = new string[] { "?", "=", "&", "+", " ", "#" };
+            for (int i = 0; i < specialCharacters.Length; i++)
             {
-                int index = inValue.IndexOf(strArray[i]);
+                int index = inValue.IndexOf(specialCharacters[i]);
                 if (index >= 0)
                 {
                     inValue = inValue.Substring(0, index);
