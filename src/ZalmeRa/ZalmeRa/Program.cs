@@ -239,9 +239,9 @@ namespace ZalmeRa
 
                 try
                 {
-                    object Severity = DynamicInvoke.Invoke("HP.SupportFramework.Logging.dll", "HP.SupportFramework.Logging.HPSFException+SeverityLevel", null, "Severe", null, true, false);
+                    object severity = DynamicInvoke.Invoke("HP.SupportFramework.Logging.dll", "HP.SupportFramework.Logging.HPSFException+SeverityLevel", null, "Severe", null, true, false);
                     object exceptionType = DynamicInvoke.Invoke("HP.SupportFramework.Logging.dll", "HP.SupportFramework.Logging.HPSFException+ExceptionType", null, "Error", null, true, false);
-                    object hpsfException = DynamicInvoke.Invoke("HP.SupportFramework.Logging.dll", "HP.SupportFramework.Logging.HPSFException", "HP.SupportFramework.Logging.HPSFException", new object[] { Severity, exceptionType, exception }, null, true, false);
+                    object hpsfException = DynamicInvoke.Invoke("HP.SupportFramework.Logging.dll", "HP.SupportFramework.Logging.HPSFException", "HP.SupportFramework.Logging.HPSFException", new object[] { severity, exceptionType, exception }, null, true, false);
                     DynamicInvoke.Invoke("HP.SupportFramework.Logging.dll", "HP.SupportFramework.Logging.HPSFException", "ReportExceptionData", null, hpsfException, true, false);
                 }
                 catch (Exception exception2)
@@ -491,30 +491,30 @@ namespace ZalmeRa
             return false;
         }
 
-        private static string getValueFromDevice(RegistryKey deviceSubkey, string regkey)
+        private static string getValueFromDevice(RegistryKey deviceSubkey, string valueName)
         {
-            string str = string.Empty;
+            string value = string.Empty;
             if (DebugLog.IsDebug)
-                DebugLog.LogDebugMessage("Checking " + regkey);
+                DebugLog.LogDebugMessage("Checking " + valueName);
 
             try
             {
-                if (deviceSubkey.GetValue(regkey) != null)
+                if (deviceSubkey.GetValue(valueName) != null)
                 {
-                    str = deviceSubkey.GetValue(regkey).ToString();
+                    value = deviceSubkey.GetValue(valueName).ToString();
                 }
                 if (DebugLog.IsDebug)
-                    DebugLog.LogDebugMessage(regkey + " Value : " + str);
+                    DebugLog.LogDebugMessage(valueName + " Value : " + value);
 
-                return str;
+                return value;
             }
             catch (Exception exception)
             {
                 if (DebugLog.IsDebug)
-                    DebugLog.LogDebugMessage("Exception while getting " + regkey + " !!!! : " + exception.Message);
+                    DebugLog.LogDebugMessage("Exception while getting " + valueName + " !!!! : " + exception.Message);
 
             }
-            return str;
+            return value;
         }
         public static string getInkLevels(string deviceSerial = "")
         {
@@ -958,7 +958,7 @@ namespace ZalmeRa
         }
 
 
-        private static string getSimulateProdNumFromReg(string _serialNumber)
+        private static string getSimulateProdNumFromReg(string deviceSerial)
         {
             if (DebugLog.IsDebug)
                 DebugLog.LogDebugMessage("*** start getSimulateProdNumFromReg ***");
@@ -974,19 +974,19 @@ namespace ZalmeRa
                     {
                         DebugLog.LogDebugMessage("Check Serial Number, if it's from current PC or not");
                         DebugLog.LogDebugMessage("Cuurent PC : " + currentSerial);
-                        DebugLog.LogDebugMessage("deviceSerial : " + _serialNumber);
+                        DebugLog.LogDebugMessage("deviceSerial : " + deviceSerial);
                     }
-                    if (currentSerial != _serialNumber)
+                    if (currentSerial != deviceSerial)
                     {
-                        RegistryKey key2 = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"Hewlett-Packard\HPActiveSupport\Devices\" + _serialNumber);
-                        RegistryKey key3 = Registry.CurrentUser.OpenSubKey(@"Software\Hewlett-Packard\HPSF\Devices\" + _serialNumber);
-                        if (key2 != null)
+                        RegistryKey deviceKey = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"Hewlett-Packard\HPActiveSupport\Devices\" + deviceSerial);
+                        RegistryKey userDeviceKey = Registry.CurrentUser.OpenSubKey(@"Software\Hewlett-Packard\HPSF\Devices\" + deviceSerial);
+                        if (deviceKey != null)
                         {
-                            simulatedSku = (string)key2.GetValue("SimulateSKU", string.Empty);
+                            simulatedSku = (string)deviceKey.GetValue("SimulateSKU", string.Empty);
                         }
-                        if ((simulatedSku == string.Empty) && (key3 != null))
+                        if ((simulatedSku == string.Empty) && (userDeviceKey != null))
                         {
-                            simulatedSku = (string)key3.GetValue("SimulateSKU", string.Empty);
+                            simulatedSku = (string)userDeviceKey.GetValue("SimulateSKU", string.Empty);
                         }
                     }
                     else
