@@ -43,7 +43,7 @@ namespace ZalmeRa
 
             DebugLog.Init(Application.ProductName, false, false);
             if (DebugLog.IsDebug)
-                 DebugLog.LogDebugMessage("============Begin " + Application.ProductName + " v" + Application.ProductVersion.ToString() + "============");
+                DebugLog.LogDebugMessage("============Begin " + Application.ProductName + " v" + Application.ProductVersion + "============");
 
             if ((args.Length != 0) && !string.IsNullOrEmpty(args[0]))
             {
@@ -277,8 +277,7 @@ namespace ZalmeRa
 
             if (DebugLog.IsDebug)
             {
-                string testURL = string.Empty;
-                testURL = getTestRedirectorURL();
+                string testURL = getTestRedirectorURL();
                 if (testURL != "")
                 {
                     siteURL = testURL;
@@ -375,8 +374,7 @@ namespace ZalmeRa
             {
                 DebugLog.LogDebugMessage("lang = " + lang);
                 DebugLog.LogDebugMessage("country = " + country);
-                string testLanguage = "";
-                testLanguage = getTestLanguage();
+                string testLanguage = getTestLanguage();
                 if (((testLanguage != "") && !(testLanguage == "False")))
                 {
                     country = testLanguage.Substring(3, 2);
@@ -1052,9 +1050,8 @@ namespace ZalmeRa
         {
             try
             {
-                string str = "";
                 RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"Hewlett-Packard\HPActiveSupport\HPHC");
-                str = key.GetValue("test_lang").ToString();
+                string str = key.GetValue("test_lang").ToString();
                 key.Close();
                 return str;
             }
@@ -1067,9 +1064,8 @@ namespace ZalmeRa
         {
             try
             {
-                string str = "False";
                 RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"Hewlett-Packard\HPActiveSupport");
-                str = key.GetValue("Simulatelocale").ToString();
+                string str = key.GetValue("Simulatelocale").ToString();
                 str = str.Replace("'", string.Empty);
                 if (str.Length != 5)
                 {
